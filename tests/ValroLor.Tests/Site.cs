@@ -30,7 +30,8 @@ namespace ValroLor.Tests
 			for (DateTime end = DateTime.Now.AddMinutes(2); ; Thread.Sleep(500))
 			{
 				try { if (Get("Default.aspx").Contains("</html>")) return; }
-				catch (Exception) when (DateTime.Now < end) { }
+				catch (Exception) when (DateTime.Now < end && !process.HasExited) { }
+				catch (Exception) { Dispose(); throw; }
 			}
 		}
 
