@@ -486,6 +486,7 @@ public void SetConsumerFilterConnection(IFilterValues filterProvider)
 		public void SetConnectionInterface(IWebPartRow provider)
 		{
 			myProvider = provider;
+			provider.GetRowData(new RowCallback(GetRowData));
 		}
 
 
