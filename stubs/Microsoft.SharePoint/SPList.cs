@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Xml;
 
 namespace Microsoft.SharePoint
@@ -157,7 +158,8 @@ namespace Microsoft.SharePoint
 
 		public void Update()
 		{
-			element.OwnerDocument.Save(new Uri(element.OwnerDocument.BaseURI).LocalPath);
+			using (StreamWriter writer = new StreamWriter(new Uri(element.OwnerDocument.BaseURI).LocalPath))
+				element.OwnerDocument.Save(writer);
 		}
 
 		// the server-relative address: the web's, the list's, its folders', then the item's name

@@ -33,7 +33,7 @@ namespace Microsoft.SharePoint
 	{
 		string url;
 		string rootUrl;
-		XmlDocument content = new XmlDocument();
+		XmlDocument content = new XmlDocument { PreserveWhitespace = true };
 
 		public SPSite(string requestUrl)
 		{
