@@ -54,11 +54,8 @@ namespace Microsoft.SharePoint
 		public SPFieldCollection Fields { get; private set; }
 		public SPViewCollection Views { get; private set; }
 
-		// the list's address in its web, as SharePoint gives custom lists
-		internal string Url
-		{
-			get { return Element.HasAttribute("Url") ? Element.GetAttribute("Url") : "Lists/" + Element.GetAttribute("Title"); }
-		}
+		// the list's address in its web: its title, as for a library, so that "list/folder" names a folder
+		internal string Url { get { return Element.GetAttribute("Title"); } }
 
 		// all items, in all folders
 		public SPListItemCollection Items { get { return Select(Element.GetElementsByTagName("Item")); } }
@@ -234,7 +231,8 @@ namespace Microsoft.SharePoint
 
 		internal Guid Id { get { return element.HasAttribute("ID") ? new Guid(element.GetAttribute("ID")) : Guid.Empty; } }
 		public string InternalName { get { return element.GetAttribute("Name"); } }
-		public string Title { get { return element.HasAttribute("Title") ? element.GetAttribute("Title") : InternalName; } }
+		// the display name: the internal name is the display name in XML's encoding, "Embed_x0020_Code" for "Embed Code"
+		public string Title { get { return XmlConvert.DecodeName(InternalName); } }
 
 		public Type FieldValueType
 		{

@@ -86,7 +86,7 @@ namespace Microsoft.SharePoint
 
 		public uint Language
 		{
-			get { return Element.HasAttribute("Language") ? uint.Parse(Element.GetAttribute("Language")) : 1033; }
+			get { return uint.Parse(Element.GetAttribute("Language")); }
 		}
 
 		// a folder by its address in the web: the list's address, then the folder names
