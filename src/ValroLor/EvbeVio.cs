@@ -353,7 +353,7 @@ public void SetConsumerFilterConnection(IFilterValues filterProvider)
 				//	adapt UI to SP version
 			SPVersion = SPFarm.Local.BuildVersion.Major;
 
-			string ua = HttpContext.Current.Request.UserAgent.ToLower();
+			string ua = (HttpContext.Current.Request.UserAgent ?? "").ToLower();
 			
 			dmp += "<br>UA=" + ua;
 			
@@ -561,8 +561,7 @@ public void SetConsumerFilterConnection(IFilterValues filterProvider)
 			string autoPlay = "false";
 			if (_AutoPlay) autoPlay = "true";
 
-			playerInstanceCounter ++;
-			int i = playerInstanceCounter % 100;
+			int i = System.Threading.Interlocked.Increment(ref playerInstanceCounter) % 100;
 			string PlayerName = "EvbeVioPlayer" + i;
 			
 			bool mediaFound = false;
@@ -904,7 +903,7 @@ public void SetConsumerFilterConnection(IFilterValues filterProvider)
 					}
 					else if (myListName.ToLower().StartsWith("search="))
 					{
-						myRSSFeed += "videos?q=" + myListName.Substring(6);
+						myRSSFeed = "http://gdata.youtube.com/feeds/api/videos?q=" + myListName.Substring(7);
 					}
 					
 					int nbrCache = 0;
@@ -1004,7 +1003,7 @@ public void SetConsumerFilterConnection(IFilterValues filterProvider)
 				if (trace) dmp += "<li>get next item..";
 			
 				ytTitle = "";
-				if (xmli["title"] != null) ytTitle = xmli["title"].InnerText;
+				if (xmli["title"] != null) ytTitle = HttpUtility.HtmlEncode(xmli["title"].InnerText);
 				if (trace) dmp += "<br>" + ytTitle;
 				ytDate = "";
 				if (xmli[tagDate] != null) ytDate = xmli[tagDate].InnerText;
@@ -1015,7 +1014,7 @@ public void SetConsumerFilterConnection(IFilterValues filterProvider)
 
 				if (trace) dmp += "|" + ytDate;
 				ytDescription = "";
-				if (xmli[tagDesc] != null) ytDescription = xmli[tagDesc].InnerText.Trim();
+				if (xmli[tagDesc] != null) ytDescription = HttpUtility.HtmlEncode(xmli[tagDesc].InnerText.Trim());
 
 				if (trace) dmp += "- description=" + ytDescription;
 
@@ -1038,7 +1037,7 @@ public void SetConsumerFilterConnection(IFilterValues filterProvider)
 						}
 						if (cd["media:description"] != null)
 						{
-							ytDescription = cd["media:description"].InnerText;
+							ytDescription = HttpUtility.HtmlEncode(cd["media:description"].InnerText);
 							if (vCnt == 0 || vCnt == randomCounter)	movieDescription = ytDescription;
 						}
 						if (cd["media:thumbnail"] != null)
@@ -1417,7 +1416,7 @@ if (trace) dmp += "<li>Single Item=" + myMovieName;
 							}
 							catch (Exception ex)
 							{
-								outputHtml += "<brDescription Field Error:" + ex.Message;
+								outputHtml += "<br>Description Field Error:" + ex.Message;
 							}
 							}
 							break;
@@ -1505,8 +1504,6 @@ if (trace) dmp += "<li>Single Item=" + myMovieName;
 													if (p >= 0) fname = ut.Substring(p+1);
 												}
 											}
-
-											cl_arrTitles.Add (fname);
 										}
 										catch (Exception ex)
 										{
@@ -1560,7 +1557,6 @@ if (trace) dmp += "<li>Single Item=" + myMovieName;
 											description = description.Replace("\r", "<br>");
 											description = description.Replace("\n", "<br>");
 											description = description.Replace("'", "&rsquo;");
-										cl_arrCaptions.Add (description);
 
 										if (!string.IsNullOrEmpty(myConnField))
 											{
@@ -1570,6 +1566,8 @@ if (trace) dmp += "<li>Single Item=" + myMovieName;
 													continue;
 												}
 											}
+										cl_arrTitles.Add (fname);
+										cl_arrCaptions.Add (description);
 											
 										DateTime fdModified = System.DateTime.Today;
 										if (objList.Fields.ContainsField("Modified"))
@@ -1718,7 +1716,7 @@ if (trace) dmp += "<li>Single Item=" + myMovieName;
 
 													if (_PopupPlayer)
 													{
-													if (_AutoPlay) youTubeOptions += "&autoplay=1";
+													if (_AutoPlay && ! youTubeOptions.Contains("&autoplay=1")) youTubeOptions += "&autoplay=1";
 
 												if (SPVersion >= 14)
 												itemURL = "<a onclick=\"javascript:function tdql1(){SP.UI.ModalDialog.showModalDialog({url:'" + itemURL + youTubeOptions + "', title:'Video'" + popupOptions + "})}tdql1();\" href='#'";
@@ -2084,11 +2082,11 @@ if (trace) dmp += "<li>Single Item=" + myMovieName;
 							{
 								HttpWebRequest req = (HttpWebRequest) WebRequest.Create(yt_API2);
 								req.UserAgent = "AEYTReader";
-								System.Net.WebResponse resp = req.GetResponse();
-								System.IO.StreamReader sr = new System.IO.StreamReader(resp.GetResponseStream());
-								fldDesc = sr.ReadToEnd();
-								sr.Close();
-								resp.Close();
+								using (System.Net.WebResponse resp = req.GetResponse())
+								using (System.IO.StreamReader sr = new System.IO.StreamReader(resp.GetResponseStream()))
+								{
+									fldDesc = sr.ReadToEnd();
+								}
 					
 								if (cacheDuration > 0)
 								{
@@ -2133,15 +2131,18 @@ if (trace) dmp += "<li>Single Item=" + myMovieName;
 							}
 						}
 					}
-					if (!string.IsNullOrEmpty(_SiteName))
-					{
-						objWeb.Dispose();
-						if (sharedSite) objSite.Dispose();
-					}
 				}
 			catch
 				{
 					outputHtml += "<br>Site not found:" + HttpUtility.HtmlEncode(_SiteName);
+				}
+			finally
+				{
+					if (!string.IsNullOrEmpty(_SiteName))
+					{
+						if (objWeb != null) objWeb.Dispose();
+						if (sharedSite && objSite != null) objSite.Dispose();
+					}
 				}
 			}	// end list look-up
 
@@ -2187,12 +2188,12 @@ if (_ShowPlaylist && ! _PopupPlayer)
 		outputHtml += "  var Tit" + i + " = new Array();\n";
 
 		for (int n = 0; n < vcounter; n ++)
-			outputHtml += "  Tit" + i + "[" + n + "] = '" + cl_arrTitles[n] + "'\n";
+			outputHtml += "  Tit" + i + "[" + n + "] = '" + HttpUtility.JavaScriptStringEncode((string) cl_arrTitles[n]) + "'\n";
 
 		outputHtml += "  var Cap" + i + " = new Array();\n";
 
 		for (int n = 0; n < vcounter; n ++)
-			outputHtml += "  Cap" + i + "[" + n + "] = '" + cl_arrCaptions[n] + "'\n";
+			outputHtml += "  Cap" + i + "[" + n + "] = '" + HttpUtility.JavaScriptStringEncode((string) cl_arrCaptions[n]) + "'\n";
 	}
 
 	outputHtml += "function setCaption" + i + "(j) {\n";
@@ -2351,7 +2352,7 @@ if (_ShowPlaylist && ! _PopupPlayer)
 					outputHtml += showPopup;
 				}
 			
-String ua = HttpContext.Current.Request.UserAgent.ToLower();
+String ua = (HttpContext.Current.Request.UserAgent ?? "").ToLower();
 	if (trace) dmp += "<li>User Agent=" + ua;
 
 
