@@ -847,7 +847,7 @@ public void SetConsumerFilterConnection(IFilterValues filterProvider)
 					}
 				}
 				
-				string imgEvaluation = "<img src='/_layouts/" + Microsoft.SharePoint.SPContext.Current.Web.Language + "/images/new.gif' alt='New' border=0 title='New' class='ms-newgif' />"; 
+				string imgNew = "<img src='/_layouts/" + Microsoft.SharePoint.SPContext.Current.Web.Language + "/images/new.gif' alt='New' border=0 title='New' class='ms-newgif' />"; 
 			
 				// playlist styling
 				string plStyle = System.Configuration.ConfigurationSettings.AppSettings["AEMP_PlaylistItemStyle"];
@@ -907,7 +907,7 @@ public void SetConsumerFilterConnection(IFilterValues filterProvider)
 					}
 					
 					int nbrCache = 0;
-					bool ptCache = (nbrCache == 0);
+					bool noCache = (nbrCache == 0);
 					XmlDataDocument yt = new XmlDataDocument();
 					
 					try
@@ -915,7 +915,7 @@ public void SetConsumerFilterConnection(IFilterValues filterProvider)
 						if (trace) dmp += "<li>loading:" + myRSSFeed;
 
 						string cacheName = "AEYT_" + myRSSFeed;
-						if ((! ptCache) && (HttpContext.Current.Cache[cacheName] != null))
+						if ((! noCache) && (HttpContext.Current.Cache[cacheName] != null))
 						{
 							try
 							{
@@ -937,7 +937,7 @@ public void SetConsumerFilterConnection(IFilterValues filterProvider)
 								yt.Load(feedReader);
 							}
 							
-							if (!ptCache)
+							if (!noCache)
 							{
 							try
 								{
@@ -1099,7 +1099,7 @@ public void SetConsumerFilterConnection(IFilterValues filterProvider)
 							if (_PopupPlayer)
 							{
 								if (SPVersion >= 14)
-									ytUrl = "<a onclick=\"javascript:function tdql1(){SP.UI.ModalDialog.showModalDialog({url:'" + ytUrl + youTubeOptions + "', title:'Video'" + popupOptions + "})}tdql1();\" href='#'";
+									ytUrl = "<a onclick=\"javascript:function showVideoDialog(){SP.UI.ModalDialog.showModalDialog({url:'" + ytUrl + youTubeOptions + "', title:'Video'" + popupOptions + "})}showVideoDialog();\" href='#'";
 								else
 								ytUrl = "<a href='javascript:' onClick=\"javascript:window.open('" + ytUrl + youTubeOptions + "','video','toolbar=0,location=0,directories=0,status=0,menubar=0,scrollbars=0,resizable=0,width=" + popupWidth + ",height=" + popupHeight + ",top=30,left=30')\"";
 							}
@@ -1151,14 +1151,14 @@ public void SetConsumerFilterConnection(IFilterValues filterProvider)
 							
 					if (plCards)
 					{
-						string croot = pt;
-						croot = croot.Replace("{preview}", posterFile);
-						croot = croot.Replace("{title}", ytTitle);
-						croot = croot.Replace("{url}", ytUrl.Substring(3));
-						croot = croot.Replace("{description}", ytDescription);
-						croot = croot.Replace("{date}", ytDate);
+						string card = pt;
+						card = card.Replace("{preview}", posterFile);
+						card = card.Replace("{title}", ytTitle);
+						card = card.Replace("{url}", ytUrl.Substring(3));
+						card = card.Replace("{description}", ytDescription);
+						card = card.Replace("{date}", ytDate);
 						
-						playlist += croot;
+						playlist += card;
 					}
 							else if (_ShowTitle || _ShowDescription)
 					{
@@ -1323,10 +1323,10 @@ public void SetConsumerFilterConnection(IFilterValues filterProvider)
 
 				if (trace) dmp += "<li>ListType=" + ml;
 
-							bool fileList = false;
-							if (ml == 103) fileList = true;
+							bool linksList = false;
+							if (ml == 103) linksList = true;
 							
-							string fldID		= objList.ID.ToString();
+							string listID		= objList.ID.ToString();
 							string internaltitle = objList.Fields[SPBuiltInFieldId.Title].InternalName;
 							if (trace) dmp += "<li>Title Internal Name=" + internaltitle;
 
@@ -1495,7 +1495,7 @@ if (trace) dmp += "<li>Single Item=" + myMovieName;
 												if (trace) dmp += "<li>DisplayName=" + fname;
 											}
 											
-											if (fileList && fname.Contains("_.000") && objList.Fields.ContainsField(urlColumn))
+											if (linksList && fname.Contains("_.000") && objList.Fields.ContainsField(urlColumn))
 											{
 												string ut = liitem[urlColumn].ToString();
 												if (! string.IsNullOrEmpty(ut))
@@ -1541,7 +1541,7 @@ if (trace) dmp += "<li>Single Item=" + myMovieName;
 												outputHtml += "<br>Playlist Error Description column:" + ex.Message;
 											}
 										}
-										else if (fileList)
+										else if (linksList)
 										{
 											try
 											{
@@ -1578,7 +1578,7 @@ if (trace) dmp += "<li>Single Item=" + myMovieName;
 												{
 												fdModified = (DateTime) liitem["Modified"];
 												TimeSpan age = DateTime.Now.Subtract(fdModified);
-												if (age.Days < 4) fname = fname + "&nbsp;" + imgEvaluation;
+												if (age.Days < 4) fname = fname + "&nbsp;" + imgNew;
 												}
 											}
 											catch (Exception ex)
@@ -1719,7 +1719,7 @@ if (trace) dmp += "<li>Single Item=" + myMovieName;
 													if (_AutoPlay && ! youTubeOptions.Contains("&autoplay=1")) youTubeOptions += "&autoplay=1";
 
 												if (SPVersion >= 14)
-												itemURL = "<a onclick=\"javascript:function tdql1(){SP.UI.ModalDialog.showModalDialog({url:'" + itemURL + youTubeOptions + "', title:'Video'" + popupOptions + "})}tdql1();\" href='#'";
+												itemURL = "<a onclick=\"javascript:function showVideoDialog(){SP.UI.ModalDialog.showModalDialog({url:'" + itemURL + youTubeOptions + "', title:'Video'" + popupOptions + "})}showVideoDialog();\" href='#'";
 													else
 													itemURL = "<a href='javascript:' onClick=\"javascript:window.open('" + itemURL + youTubeOptions + "','video','toolbar=0,location=0,directories=0,status=0,menubar=0,scrollbars=0,resizable=0,width=" + popupWidth + ",height=" + popupHeight + ",top=30,left=30')\"";
 													}
@@ -1757,44 +1757,44 @@ if (trace) dmp += "<li>Single Item=" + myMovieName;
 													}
 													if (plCards)
 													{
-													string croot = pt;
+													string card = pt;
 													if (_PopupPlayer)
 													{
-														croot = croot.Replace("{preview}", itemURL + "><img src='" + mediaThumb + "' width=" + _ThumbnailWidth + " border=0 title='" + playVideo + "' /></a>");
+														card = card.Replace("{preview}", itemURL + "><img src='" + mediaThumb + "' width=" + _ThumbnailWidth + " border=0 title='" + playVideo + "' /></a>");
 													}
 													else
 													{
-														croot = croot.Replace("{preview}", "<img src='" + mediaThumb + "' width=" + _ThumbnailWidth + " border=0 />");
+														card = card.Replace("{preview}", "<img src='" + mediaThumb + "' width=" + _ThumbnailWidth + " border=0 />");
 													}
-													croot = croot.Replace("{title}", fname);
-													croot = croot.Replace("{url}", itemURL.Substring(3));
-													croot = croot.Replace("{description}", ytDesc);
+													card = card.Replace("{title}", fname);
+													card = card.Replace("{url}", itemURL.Substring(3));
+													card = card.Replace("{description}", ytDesc);
 
 													if (showTimeDelta)
 													{
 													string dtDate = SPUtility.TimeDeltaAsString(fdModified, plDate2);
 													if (dtDate == "No Date") dtDate = "Today";
-													croot = croot.Replace("{date}", dtDate);
+													card = card.Replace("{date}", dtDate);
 											}
 													else
 													{
-														croot = croot.Replace("{date}", string.Format("{0:D}", fdModified));
+														card = card.Replace("{date}", string.Format("{0:D}", fdModified));
 													}
 
-													if (croot.Contains("{likes}"))
+													if (card.Contains("{likes}"))
 													{
 														if (_ShowLikes)
 														{
 														linkID ++;
-														croot = croot.Replace("{likes}", "&nbsp;&nbsp;&nbsp;<span ID='LikeCount" + linkID + "' class='likecount'></span><span onclick='event.stopPropagation();'><a title='like/unlike' href='#' onclick='AELikePage(" + linkID + ",\"" + objWeb.Url + "\",\"" + fldID + "\"," + liitem.ID + ")' ID='LikeButton" + linkID + "' class='LikeButton'></a></span>");
+														card = card.Replace("{likes}", "&nbsp;&nbsp;&nbsp;<span ID='LikeCount" + linkID + "' class='likecount'></span><span onclick='event.stopPropagation();'><a title='like/unlike' href='#' onclick='AELikePage(" + linkID + ",\"" + objWeb.Url + "\",\"" + listID + "\"," + liitem.ID + ")' ID='LikeButton" + linkID + "' class='LikeButton'></a></span>");
 														}
 														else
 														{
-															croot = croot.Replace("{likes}", "");
+															card = card.Replace("{likes}", "");
 														}
 													}
 						
-													playlist += croot;
+													playlist += card;
 												}
 												else if (! string.IsNullOrEmpty(pt))
 												{
@@ -1888,7 +1888,7 @@ if (trace) dmp += "<li>Single Item=" + myMovieName;
 													if (_ShowLikes)
 													{
 													linkID ++;
-													playlist += "<p class=AEYTlikes style='font-size:12px;width:100%;text-align:right'><span ID='LikeCount" + linkID + "' class='likecount'></span><span onclick='event.stopPropagation();'><a title='like/unlike' href='#' onclick='AELikePage(" + linkID + ",\"" + objWeb.Url + "\",\"" + fldID + "\"," + liitem.ID + ")' ID='LikeButton" + linkID + "' class='LikeButton'></a></span><p>";
+													playlist += "<p class=AEYTlikes style='font-size:12px;width:100%;text-align:right'><span ID='LikeCount" + linkID + "' class='likecount'></span><span onclick='event.stopPropagation();'><a title='like/unlike' href='#' onclick='AELikePage(" + linkID + ",\"" + objWeb.Url + "\",\"" + listID + "\"," + liitem.ID + ")' ID='LikeButton" + linkID + "' class='LikeButton'></a></span><p>";
 														}
 
 													playlist += "</td></tr>";
@@ -1928,14 +1928,14 @@ if (trace) dmp += "<li>Single Item=" + myMovieName;
 								{
 							// play random or top video
 
-									int numberGenerator = 0;
+									int itemIndex = 0;
 									if (_ShowRandomEntry)
 									{
 										Random randomNumber = new Random(DateTime.Now.Millisecond);
-										numberGenerator = randomNumber.Next(listItems.Count);
+										itemIndex = randomNumber.Next(listItems.Count);
 									}
 
-							SPListItem listItem = listItems[numberGenerator];
+							SPListItem listItem = listItems[itemIndex];
 							movieURL = listItem["FileRef"].ToString();
 							if (trace) dmp += "<li>Top or Random=" + movieURL;
 
@@ -1945,8 +1945,8 @@ if (trace) dmp += "<li>Single Item=" + myMovieName;
 							{
 								if (urlColumn == "Embed Code" && ! string.IsNullOrEmpty(myViewName))
 								{
-									SPListItem listItem3 = objList.GetItemById(listItem.ID);
-									if (listItem3[urlColumn] != null) movieURL = listItem3[urlColumn].ToString();
+									SPListItem baseItem = objList.GetItemById(listItem.ID);
+									if (baseItem[urlColumn] != null) movieURL = baseItem[urlColumn].ToString();
 									if (trace) dmp += "<li>BaseItem URL=" + movieURL.Replace("<", "[").Replace(">", "]");
 								}
 								else if (listItem[urlColumn] != null) movieURL = listItem[urlColumn].ToString();
@@ -1999,7 +1999,7 @@ if (trace) dmp += "<li>Single Item=" + myMovieName;
 										string fileName = listItem["FileRef"].ToString();
 										int p = fileName.LastIndexOf("/");
 										if (p > 0) fileName = fileName.Substring(p+1);
-										if (fileList && fileName.Contains("_.000") && objList.Fields.ContainsField(urlColumn))
+										if (linksList && fileName.Contains("_.000") && objList.Fields.ContainsField(urlColumn))
 										{
 											string ut = listItem[urlColumn].ToString();
 											if (! string.IsNullOrEmpty(ut))
@@ -2051,14 +2051,14 @@ if (trace) dmp += "<li>Single Item=" + myMovieName;
 						outputHtml += "No Sharepoint List defined!";
 				else if (_ShowTitle || _ShowDescription)
 					{
-				string movieCount = "";
+				string movieID = "";
 						int p = movieURL.LastIndexOf("/");
 						if (p > 0)
 						{
-							movieCount = movieURL.Substring(p+1);
+							movieID = movieURL.Substring(p+1);
 
 							string fldDesc = "";
-					string cachename = "AEYTvideo" + movieCount;
+					string cachename = "AEYTvideo" + movieID;
 					try
 					{
 						if (trace) dmp += "<li>try getting metadata from cache";
@@ -2076,7 +2076,7 @@ if (trace) dmp += "<li>Single Item=" + myMovieName;
 								if (trace) dmp += "<li>getting metadata from Youtube";
 
 								string YT_API_Key = "YOUR_YOUTUBE_API_KEY";
-								string yt_API2 = "https://www.googleapis.com/youtube/v3/videos?part=snippet&id=" + movieCount + "&fields=items/snippet/title,items/snippet/description&key=" + YT_API_Key;
+								string yt_API2 = "https://www.googleapis.com/youtube/v3/videos?part=snippet&id=" + movieID + "&fields=items/snippet/title,items/snippet/description&key=" + YT_API_Key;
 
 							try
 							{
@@ -2246,11 +2246,11 @@ if (_ShowPlaylist && ! _PopupPlayer)
 }
 			
 			string PlayerWidth	= Convert.ToString(_PlayerWidth);
-			string PlayerHeight	= _PlayerWidth + "px";
+			string ContainerWidth	= _PlayerWidth + "px";
 			if (_PlayerWidth == 0)
 			{
 				PlayerWidth = "100%";
-				PlayerHeight = "100%";
+				ContainerWidth = "100%";
 			}
 			if (! _PopupPlayer)
 			{
@@ -2306,7 +2306,7 @@ if (_ShowPlaylist && ! _PopupPlayer)
 					}
 					else
 					{
-						outputHtml += "<div class=AEYTcontainer style='width:" + PlayerHeight + "; height:" + _PlayerHeight + "px; background-color:black" + imgDisplay + "'>";
+						outputHtml += "<div class=AEYTcontainer style='width:" + ContainerWidth + "; height:" + _PlayerHeight + "px; background-color:black" + imgDisplay + "'>";
 					}
 					
 					if (SPVersion >= 14 && useIframe)
