@@ -385,12 +385,11 @@ public void SetConsumerFilterConnection(IFilterValues filterProvider)
 			SPBuild = SPFarm.Local.BuildVersion.Build;
 			
 				//	parse Options...
-			string allOptions = _Options;
 			string sp, spval;
 			int k;
-			foreach (string allOptionsSplit in allOptions.Split('|') )
+			foreach (string option in _Options.Split('|') )
 			{
-				sp = allOptionsSplit;
+				sp = option;
 				spval = "";
 
 				k = sp.IndexOf("=");
@@ -579,7 +578,7 @@ public void SetConsumerFilterConnection(IFilterValues filterProvider)
 				string cookieName = "AEMP_PlayOnce";
 				if (! string.IsNullOrEmpty(this.ID))
 				{
-					string s = this.ID.ToString();
+					string s = this.ID;
 					if (trace) dmp += "<li>WebPartID=" + s;
 
 					int j = 16;
@@ -791,7 +790,7 @@ public void SetConsumerFilterConnection(IFilterValues filterProvider)
 							if (trace) dmp += "<li>Selected row ID=" + i1;
 							if (myDRV.Row[i1] != null && (! (myDRV.Row[i1] is System.DBNull)) )
 							{
-								if (trace) dmp += "<li>" + thisProperty.DisplayName.ToString() + ";" + thisProperty.Name + "=" + myDRV.Row[i1].ToString();
+								if (trace) dmp += "<li>" + thisProperty.DisplayName + ";" + thisProperty.Name + "=" + myDRV.Row[i1].ToString();
 								
 								if (thisProperty.Name == "DocUrl")
 								{
@@ -967,13 +966,6 @@ public void SetConsumerFilterConnection(IFilterValues filterProvider)
 						
 										
 						string xml = yt.InnerXml;
-						if (trace)
-						{
-							string xml2 = xml;
-							xml2 = xml2.Replace("<", "[");
-							xml2 = xml2.Replace(">", "]");
-						}
-						
 						bool syndicationXml = xml.Contains("<feed ");
 
 						string tagEntry	= "entry";
@@ -2254,7 +2246,7 @@ if (_ShowPlaylist && ! _PopupPlayer)
 			}
 			if (! _PopupPlayer)
 			{
-			if ( (movieURL.IndexOf("www.youtube.com") > 0 || movieURL.IndexOf("//youtu.be/") > 0) || (_ShowPlaylist && mediaFound != false) )
+			if ( (movieURL.IndexOf("www.youtube.com") > 0 || movieURL.IndexOf("//youtu.be/") > 0) || (_ShowPlaylist && mediaFound) )
 			{
 
 				// Display in Media Player
